@@ -1,0 +1,573 @@
+namespace PrinterExtensionDesktop
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Text;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.ComponentModel;
+    using System.Xml.Linq;
+    using Prop = System.Windows.DependencyProperty;
+    using DUI = System.Windows.Documents;
+    using System.Windows.Media;
+    using System.Windows.Input;
+    using Vallania.PrinterExtension.Helpers;
+    using Vallania.PrinterExtension.Types;
+    using System.Resources;
+    using System.Resources.Tools;
+    using System.Windows.Threading;
+
+    /// <summary>
+    /// Interaction logic for DesktopPrintPreference.xaml
+    /// </summary>
+    public partial class DesktopPrintPreference : Window, INotifyPropertyChanged
+    {
+        #region Variables
+
+        #region CreateInvisibleCombo
+        private void InitInvisibleCombo()
+        {
+            int i = 0;
+            List<XElement> dnNups = null;
+            var nupDocumentFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "DocumentNUp");
+            var documentNupFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("DocumentNUp", psk));
+            if (documentNupFeature != null)
+            {
+                dnNups = documentNupFeature.Elements(psf + "Option").ToList();
+                string tagStr, displayName;
+                tagStr = GPDStrings.LoadString(true, "IDS_NUP");
+                displayName = tagStr + ":";
+                this.cboDummyNup.Tag = displayName;
+                this.cboDummyNup.Items.Clear();
+                if (dnNups != null)
+                {
+                    foreach (XElement opt1 in dnNups)
+                    {
+                        ComboBoxItem item = new ComboBoxItem();
+                        item.Tag = nupDocumentFeature.Options[i].DisplayName;
+                        item.Content = opt1.Elements(psf + "Property").FirstOrDefault(node=>node.Attribute("name").Value==getQName("DisplayName",psk)).Value;
+                        item.IsEnabled = true;
+                        cboDummyNup.Items.Add(item);
+                        ++i;
+                    }
+                }
+            }
+
+            i = 0;
+            int selSendTopt = 0;
+            List<XElement> aPTopts = null;
+            var apFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "DocumentPageRanges");
+            var DPTFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("DocumentPageRanges", mti));
+            if (DPTFeature != null)
+            {
+                aPTopts = DPTFeature.Elements(psf + "Option").ToList();
+                string selectedOptName;
+                selectedOptName = getQName(apFeature.SelectedOption.Name, apFeature.SelectedOption.XmlNamespace);
+
+                string tagStr, displayName;
+                tagStr = GPDStrings.LoadString(false, "IDS_PAGES_TO_PRINT");
+                displayName = tagStr + ":";
+                this.cboDummyptop.Tag = displayName;
+                this.cboDummyptop.Items.Clear();
+                if (aPTopts != null)
+                {
+                    foreach (XElement opt2 in aPTopts)
+                    {
+                        ComboBoxItem item = new ComboBoxItem();
+                        item.Tag = apFeature.Options[i].Name;
+                        item.Content = opt2.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                        item.IsEnabled = true;
+                        cboDummyptop.Items.Add(item);
+                        if (opt2.Attribute("name").Value == selectedOptName)
+                            selSendTopt = cboDummyptop.Items.Count - 1;
+                        ++i;
+                    }
+                }
+                cboDummyptop.SelectedIndex = cboPagestoprint.SelectedIndex;
+            }
+
+            i = 0;
+            int selSendnupborders = 0;
+            List<XElement> nupborderOpts = null;
+            var nupBordersFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "JobNUpBorders");
+            var NupbordersFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobNUpBorders", mti));
+            if (NupbordersFeature != null)
+            {
+                nupborderOpts = NupbordersFeature.Elements(psf + "Option").ToList();
+                string selectedOptName;
+                selectedOptName = getQName(nupBordersFeature.SelectedOption.Name, nupBordersFeature.SelectedOption.XmlNamespace);
+                string tagStr, displayName;
+                tagStr = GPDStrings.LoadString(false, "IDS_PAGEBORDERS");
+                displayName = tagStr + ":";
+                this.cboNupBorders.Tag = displayName;
+                this.cboNupBorders.Items.Clear();
+                if (nupborderOpts != null)
+                {
+                    foreach (XElement opt3 in nupborderOpts)
+                    {
+                        ComboBoxItem item = new ComboBoxItem();
+                        item.Tag = nupBordersFeature.Options[i].Name;
+                        item.Content = opt3.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                        item.IsEnabled = true;
+                        cboNupBorders.Items.Add(item);
+                        if (opt3.Attribute("name").Value == selectedOptName)
+                            selSendnupborders = cboNupBorders.Items.Count - 1;
+                        ++i;
+                    }
+                }
+                cboNupBorders.SelectedIndex = selSendnupborders;
+            }
+
+            i = 0;
+            int selMaxdpi = 0;
+            List<XElement> MaxDPIOpts = null;
+            var MaxdpiFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "JobHPMaxDpi");
+            var maxdpiFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobHPMaxDpi", mti));
+            if (maxdpiFeature != null)
+            {
+                MaxDPIOpts = maxdpiFeature.Elements(psf + "Option").ToList();
+                string selectedOptName;
+                selectedOptName = getQName(MaxdpiFeature.SelectedOption.Name, MaxdpiFeature.SelectedOption.XmlNamespace);
+
+                string tagStr, displayName;
+                tagStr = GPDStrings.LoadString(true, "IDS_MAXDPI");
+                displayName = tagStr + ":";
+                this.cboDummyMaxdpi.Tag = displayName;
+                this.cboDummyMaxdpi.Items.Clear();
+                if (MaxDPIOpts != null)
+                {
+                    foreach (XElement opt4 in MaxDPIOpts)
+                    {
+                        ComboBoxItem item = new ComboBoxItem();
+                        item.Tag = MaxdpiFeature.Options[i].Name;
+                        item.Content = opt4.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                        item.IsEnabled = true;
+                        cboDummyMaxdpi.Items.Add(item);
+                        if (opt4.Attribute("name").Value == selectedOptName)
+                            selMaxdpi = cboDummyMaxdpi.Items.Count - 1;
+                        ++i;
+                    }
+                }
+                cboDummyMaxdpi.SelectedIndex = selMaxdpi;
+            }
+
+            i = 0;
+            int selPOQ = 0;
+            List<XElement> poqFeaturesOpts = null;
+            var poqFeatures = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "PageOutputQuality");
+            var poqfeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageOutputQuality", psk));
+            if (poqfeature != null)
+                poqFeaturesOpts = poqfeature.Elements(psf + "Option").ToList();
+
+            string selPoQtName;
+            selPoQtName = getQName(poqFeatures.SelectedOption.Name, poqFeatures.SelectedOption.XmlNamespace);
+
+            string tagStr1, displayName1;
+            tagStr1 = GPDStrings.LoadString(true, "IDS_PRINT_QUALITY");
+            if (tagStr1.Contains("_"))
+            {
+                tagStr1 = tagStr1.Replace("_", "");
+                
+            }
+            displayName1 = tagStr1 + ":";
+            this.cboDummyResolution.Tag = displayName1;
+            
+            this.cboDummyResolution.Items.Clear();
+            if (poqFeaturesOpts != null)
+            {
+                foreach (XElement opt5 in poqFeaturesOpts)
+                {
+                    ComboBoxItem item = new ComboBoxItem();
+                    item.Tag = poqFeatures.Options[i].Name;
+                    item.Content = opt5.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                    item.IsEnabled = true;
+                    cboDummyResolution.Items.Add(item);
+                    if (opt5.Attribute("name").Value == selPoQtName)
+                        selPOQ = cboDummyResolution.Items.Count - 1;
+                    ++i;
+                }
+            }
+            cboDummyResolution.SelectedIndex = selPOQ;
+
+        }
+        #endregion
+
+        private void cbo2UpLayout_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+
+            if (cbo2UpLayout.Visibility == System.Windows.Visibility.Visible)
+            {
+                if (cbo2UpLayout.SelectedIndex == 0)
+                    cboJobPresentationDirection.SelectedIndex = 0;
+                else
+                    cboJobPresentationDirection.SelectedIndex = 2;
+            }
+        }
+
+        private double NUpFontSizeFactor(uint NUp)
+        {
+            switch (NUp)
+            {
+                case 1:
+                    break;
+
+                case 2:
+                    return 1.2;
+
+                case 3:
+                    break;
+
+                case 4:
+                    return 1.4;
+
+                case 5:
+                    break;
+
+                case 6:
+                    return 2.0;
+
+                case 7:
+                    break;
+
+                case 8:
+                    return 2.2;
+
+                case 9:
+                    return 2.45;
+
+                case 16:
+                    return 4;
+
+                case 25:
+                    return 4;
+            }
+            return 1;
+        }
+
+        private void cboJobPresentationDirection_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			IPrintSchemaNUpOption sel = (cboDocumentNUp.SelectedItem as IPrintSchemaNUpOption);
+			double factor = 100;
+			double Fontfactor = NUpFontSizeFactor(sel.PagesPerSheet);
+
+			factor *= boundingBorder.Height / (pageGrid.Height * Fontfactor);
+			cbo2UpLayout.SelectedIndex = (((cboJobPresentationDirection.SelectedIndex / 2) & 1) == 1 ? 1 : 0);
+
+			MarkFrameNo(factor);
+		}
+
+        #region Doc-Page Tab
+        #region Page Scaling
+        public void InitPageScaling(bool bFillCombos = true)
+		{
+			XElement wdp = null;
+
+			IPrintSchemaFeature feature = this.displayedPrintTicket.GetFeature("PageScaling");
+			if (feature != null)
+			{
+				IPrintSchemaFeature feature1 =
+					this.displayedPrintTicket.GetCapabilities().GetFeature("PageScaling");
+				this.groupZoom.Header = GPDStrings.LoadString(false, "IDS_GB_RESIZING_OPTIONS");
+				this.rdoZoomNone.Content = GPDStrings.LoadString(true, "IDS_ACTUAL_SIZE");
+				this.rdoZoomPercentage.Content = GPDStrings.LoadString(true, "IDS_NORMAL_SIZE");
+				this.rdoPrintDocumentOn.Content = GPDStrings.LoadString(true, "IDS_PRINT_DOC_ON");
+				this.chkScaleToFit.Content = GPDStrings.LoadString(true, "IDS_SACLE_TO_FIT");
+				if (bFillCombos)
+				{
+					this.chkScaleToFit.Checked += new RoutedEventHandler(this.chkScaleToFit_Checked);
+				}
+				if (bFillCombos)
+				{
+					this.chkScaleToFit.Unchecked += new RoutedEventHandler(this.chkScaleToFit_Unchecked);
+                }
+				if (bFillCombos)
+				{
+					this.rdoZoomNone.Checked += new RoutedEventHandler(this.rdoZoomNone_Checked);
+					this.rdoZoomPercentage.Checked += new RoutedEventHandler(this.rdoZoomPercentage_Checked);
+					this.rdoPrintDocumentOn.Checked += new RoutedEventHandler(this.rdoPrintDocumentOn_Checked);
+
+				}
+
+
+
+				if (feature.SelectedOption.Name == "FitApplicationImageableSizeToPageImageableSize" || feature.SelectedOption.Name == "CustomSquare")
+				{
+					XElement wdp1;
+					XElement customsquare;
+					XElement cmsmediasize = null;
+					wdp1 = xlTicket.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageScaling", psk));
+					customsquare = wdp1.Element(psf + "Option");
+					wdp = wdp1.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("TargetMediaSize",mti));
+					if (wdp != null)
+					{
+						cmsmediasize = wdp.Element(psf + "Option");
+						if(cmsmediasize != null)
+						TargetMediaSize = cmsmediasize.Attribute("name").Value;
+					}
+
+				}
+
+				PrintSchemaFeatureHelper pmFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaSize");
+				if (pmFeature != null)
+				{
+					var toPmFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageMediaSize", psk));
+					var options= toPmFeature.Elements(psf + "Option").ToList();
+					int TPMIdx = 0, selVal = 0;
+                    
+
+					cboPrintDocumentOn.Items.Clear();
+					foreach(var opt in options)
+					{
+						if (opt.Attribute("name").Value == getQName("CustomMediaSize", psk))
+							continue;
+						ComboBoxItem item = new ComboBoxItem();
+						item.Tag = opt.Attribute("name").Value;
+						string tagStr = "";
+                        
+							try
+							{
+								tagStr = DriverPropertyBag.GetString(item.Tag.ToString());
+							}
+							catch
+							{
+								tagStr = "";
+							}
+
+						if (tagStr != "")
+						{
+							if (tagStr.Contains("string:"))
+							{
+								int i = tagStr.IndexOf(':');
+								item.Content = tagStr.Substring(i + 1);
+							}
+							else
+								item.Content = GPDStrings.LoadString(false, tagStr);
+						}
+						else
+							item.Content = opt.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+
+						item.Foreground = Brushes.Black;
+						item.IsEnabled = true;
+						cboPrintDocumentOn.Items.Add(item);
+						if (opt.Attribute("name").Value == TargetMediaSize)
+							selVal = cboPrintDocumentOn.Items.Count - 1;
+						++TPMIdx;
+
+					}
+
+					if (bFillCombos)
+						cboPrintDocumentOn.SelectionChanged += new SelectionChangedEventHandler(cboPrintDocumentOn_SelectionChanged);
+					cboPrintDocumentOn.SelectedIndex = selVal;
+				}
+
+				this.chkScaleToFit.IsChecked = new bool?(true);
+
+				if(TargetMediaSize == "")
+				if (cboPrintDocumentOn != null)
+					cboPrintDocumentOn.SelectedIndex = this.cboPageMediaSize.SelectedIndex;
+
+				PrintSchemaFeatureHelper jobFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobScaleOffsetAlignment");
+				if (jobFeature == null)
+					return;
+				this.chkCenter.IsChecked = new bool?(bCenterAligned = (jobFeature.SelectedOption.Name == "Center"));
+				this.chkCenter.Content = jobFeature.Options[0].DisplayName;
+
+
+				if (feature.SelectedOption.Name == "CustomSquare")
+				{
+					if (wdp == null)
+					{
+						this.rdoZoomPercentage.IsChecked = new bool?(true);
+						this.rdoZoomNone.IsChecked = new bool?(false);
+						this.rdoPrintDocumentOn.IsChecked = new bool?(false);
+						var parmInit = xlTicket.Elements(psf + "ParameterInit").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageScalingScale", psk));
+						if (parmInit != null)
+						{
+							iPageScaling = Convert.ToInt32(parmInit.Element(psf + "Value").Value);
+						}
+
+
+					}
+					else
+					{
+						this.rdoZoomPercentage.IsChecked = new bool?(false);
+						this.rdoZoomNone.IsChecked = new bool?(false);
+						this.rdoPrintDocumentOn.IsChecked = new bool?(true);
+						this.chkScaleToFit.IsChecked = new bool?(false);
+						iPageScaling = 100;
+
+					}
+				}
+				else if (feature.SelectedOption.Name == "FitApplicationImageableSizeToPageImageableSize")
+				{
+					this.rdoZoomPercentage.IsChecked = new bool?(false);
+					this.rdoZoomNone.IsChecked = new bool?(false);
+					this.rdoPrintDocumentOn.IsChecked = new bool?(true);
+					this.chkScaleToFit.IsChecked = new bool?(true);
+				}
+				else if (feature.SelectedOption.Name == "None")
+				{
+					this.rdoZoomPercentage.IsChecked = new bool?(false);
+					this.rdoZoomNone.IsChecked = new bool?(true);
+					this.rdoPrintDocumentOn.IsChecked = new bool?(false);
+
+
+				}
+
+                sliderZoom.ValueChanged += new RoutedPropertyChangedEventHandler<double>(this.sliderZoom_ValueChanged);
+				sliderZoom.Value = iPageScaling;
+				edZoom.Text = iPageScaling.ToString();
+				edZoom.KeyDown += new KeyEventHandler(this.edZoom_KeyDown);
+
+				edZoom.LostFocus += new RoutedEventHandler(this.edZoom_LostFocus);
+				edZoom.PreviewTextInput += new TextCompositionEventHandler(this.edZoom_PreviewTextInput);
+				edZoom.TextChanged += new TextChangedEventHandler(this.edZoom_TextChanged);
+				int scaleSetting = (int)this.sliderZoom.Value;
+				this.txtZoom.Content = (object)(scaleSetting.ToString() + "%");
+
+
+				if (this.bCenterAligned)
+					this.chkCenter_Checked(null, null);
+				else
+					this.chkCenter_Unchecked(null, null);
+
+				this.chkCenter.IsChecked = new bool?(this.bCenterAligned);
+
+				Enable_Disable_PageScaling();
+				adjustPaperDim();
+
+
+			}
+		}
+		private void edZoom_TextChanged(object sender, TextChangedEventArgs e)
+		{
+			int val = 0;
+			if (edZoom.Text.Length != 0)
+			{
+				int value;
+				if (int.TryParse(edZoom.Text, out value))
+				{
+					val = value;
+				}
+				else
+				{
+					edZoom.Text = string.Empty;
+				}
+			}
+			if (val < 25) val = 25;
+			if (val > 400) val = 400;
+			sliderZoom.Value = val;
+		}
+
+		private void edZoom_LostFocus(object sender, RoutedEventArgs e)
+		{
+
+			int val = 0;
+			if (edZoom.Text.Length != 0)
+			{
+				try
+				{
+					val = int.Parse(edZoom.Text);
+				}
+				catch
+				{
+					val = 400;
+				}
+			}
+			if (val < 25) val = 25;
+			if (val > 400) val = 400;
+			sliderZoom.Value = val;
+			edZoom.Text = Convert.ToString(val);
+		}
+		#endregion
+
+
+
+		#endregion
+		#region PageScaling
+		private void chkScaleToFit_Unchecked(object sender, RoutedEventArgs e)
+		{
+			adjustPaperDim();
+		}
+		private void chkScaleToFit_Checked(object sender, RoutedEventArgs e)
+		{
+			adjustPaperDim();
+		}
+		private void cboPrintDocumentOn_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			ComboBoxItem t = cboPrintDocumentOn.SelectedItem as ComboBoxItem;
+			if (t != null)
+				TargetMediaSize = t.Tag.ToString();
+
+            changeDuplexDisplay();
+			adjustPaperDim();
+		}
+		#endregion
+		#region InitPoster  
+		public void InitPoster()
+		{
+			IPrintSchemaFeature feature;
+			if ((feature = this.displayedPrintTicket.GetFeature("PagePoster")) != null)
+			{
+				IPrintSchemaFeature feature1 =
+					this.displayedPrintTicket.GetCapabilities().GetFeature("PagePoster");
+				this.groupPoster.Header = removeAmpersand(true, feature1.DisplayName);
+				PrintSchemaFeatureHelper jobFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PagePoster");
+				if (jobFeature != null)
+				{
+					cboPagePoster.SelectionChanged += new SelectionChangedEventHandler(this.cboPagePoster_SelectionChanged);
+					cboPagePoster.ItemsSource = jobFeature.Options;
+					cboPagePoster.SelectedItem = jobFeature.SelectedOption;
+				}
+			}
+
+		}
+		private void cboPagePoster_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (cboPagePoster.SelectedIndex > 0)
+			{
+
+				if (cboDocumentNUp != null)
+					cboDocumentNUp.SelectedIndex = 0;
+				if (cboBookletLayout != null)
+				{
+					if (cboBookletLayout.SelectedItem != null)
+					{
+						ComboBoxItem t = cboBookletLayout.SelectedItem as ComboBoxItem;
+						if (t != null)
+							if ((t.Tag.ToString() == "Booklet") || (t.Tag.ToString() == "JapaneseBooklet"))
+								cboBookletLayout.SelectedIndex = 0;
+					}
+				}
+			}
+			displayPoster();
+		}
+		#endregion
+
+		#region InitJobStorage
+
+
+
+        public void InitJobStorageMode()
+        {
+            return;
+        }
+
+
+
+
+
+
+		private void disable_enable_JobStorageTab()
+		{
+
+		}
+
+		#endregion
+
+        #endregion
+
+      
+    }
+}
