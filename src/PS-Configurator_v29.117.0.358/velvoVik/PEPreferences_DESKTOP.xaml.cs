@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Management.Automation;
 using System.Text;
 using System.Windows;
 using System.Xml.Linq;

@@ -9,8 +9,6 @@ using System.Windows.Shapes;
 using System.Xml.Serialization;
 /* Serialization Specific Namepaces End*/
 
-using IPrintPreference;
-using DevelopmentPrintPreferenceMonad;
 using System.Globalization;  // Handling different Locale
 
 
@@ -175,6 +173,8 @@ namespace PrinterExtensionDesktop
         internal TextBlock TT_LT_Orientation = new TextBlock();
         internal RadioButton rdoPortrait = new RadioButton();
         internal RadioButton rdoLandscape = new RadioButton();
+        internal RadioButton rdoNoRotate = new RadioButton();
+        internal RadioButton rdoRotate = new RadioButton();
 
         internal TabItem AdvancedTab = new TabItem();
         internal GroupBox groupAdvanced = new GroupBox();
@@ -203,6 +203,7 @@ namespace PrinterExtensionDesktop
         internal Grid OthersGrid = new Grid();
         internal GroupBox groupPoster = new GroupBox();
         internal ComboBox cboPagePoster = new ComboBox();
+        internal ListBox listSpecialPages = new ListBox();
 
         internal Button AboutButton = new Button();
         internal TextBlock TT_PS_About = new TextBlock();
@@ -300,14 +301,18 @@ namespace PrinterExtensionDesktop
             boundingBorder.Child = clipGrid;
             boundingBorder.ToolTip = TT_PreviewImage;
             pageGrid.Children.Add(boundingBorder);
+            pageGrid.Width = pageGrid.Height = 430;
 
-            AddChildren(descPane, descStr2, txtManualDuplex);
+            // the summary lines that UpdateSummary writes
+            AddChildren(descPane, descStr2, new TextBlock(), new TextBlock(), new TextBlock(), new TextBlock());
 
             previewPane.RowDefinitions.Add(new RowDefinition());
             previewPane.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            previewPane.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             Grid.SetRow(pageGrid, 0);
             Grid.SetRow(descPane, 1);
-            AddChildren(previewPane, pageGrid, descPane);
+            Grid.SetRow(txtManualDuplex, 2);
+            AddChildren(previewPane, pageGrid, descPane, txtManualDuplex);
         }
 
         private void BuildShortCutsTab()
@@ -426,7 +431,8 @@ namespace PrinterExtensionDesktop
             groupDocumentOptions.Content = documentOptions;
 
             StackPanel orientationOptions = new StackPanel();
-            AddChildren(orientationOptions, rdoPortrait, rdoLandscape);
+            rdoNoRotate.GroupName = rdoRotate.GroupName = "Rotate";
+            AddChildren(orientationOptions, rdoPortrait, rdoLandscape, rdoNoRotate, rdoRotate);
             groupOrientation.Header = groupOrientationTextBlock;
             groupOrientation.Content = orientationOptions;
 
@@ -460,7 +466,16 @@ namespace PrinterExtensionDesktop
         private void BuildOtherTab()
         {
             groupPoster.Content = cboPagePoster;
-            OthersGrid.Children.Add(groupPoster);
+
+            // front cover, back cover, blank inserts, printed inserts
+            listSpecialPages.SelectionMode = SelectionMode.Multiple;
+            listSpecialPages.IsHitTestVisible = false;
+            for (int i = 0; i < 4; i++)
+                listSpecialPages.Items.Add(new ListBoxItem());
+
+            StackPanel otherPanel = new StackPanel();
+            AddChildren(otherPanel, groupPoster, listSpecialPages);
+            OthersGrid.Children.Add(otherPanel);
             OtherTab.Content = OthersGrid;
         }
 

@@ -13,8 +13,7 @@ namespace PrinterExtensionDesktop
 {
    public partial class DesktopPrintPreference :
      System.Windows.Window,
-     System.ComponentModel.INotifyPropertyChanged,
-     System.Windows.Markup.IComponentConnector
+     System.ComponentModel.INotifyPropertyChanged
    {
       private void ModifyPageScaling()
       {

@@ -14,14 +14,12 @@ namespace PrinterExtensionDesktop
     using System.Windows.Media;
     using System.Windows.Resources;
     using System.Xml.Linq;
-    using EvleBex29Cs;
-    using EvleBex29CsOperations;
     using Vallania.PrinterExtension.Helpers;
     using Vallania.PrinterExtension.Types;
     
     using System.Windows.Media.Effects;
 
-    public partial class DesktopPrintPreference : Window, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    public partial class DesktopPrintPreference : Window, INotifyPropertyChanged
     {
         #region Private Methods
 
@@ -103,7 +101,7 @@ namespace PrinterExtensionDesktop
             }
             else
             {
-                this.PropertyChanged(this, new PropertyChangedEventArgs("PrintSchemaHelperSource"));
+                this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("PrintSchemaHelperSource"));
                 this.ValidationModalDialog.Completed -= PrintTicketValidateCompleted;
             }
             OkButton.IsEnabled = true;
