@@ -96,6 +96,8 @@ namespace PrinterExtensionDesktop
                 rdoRotate_Checked(null, null);
             cboPrintInGrayscale_SelectionChanged(null, null);
             adjustPaperDim();
+            txtSCPaperDim.Tag = txtPaperDim.Tag;
+            txtSCPaperDim.Text = txtPaperDim.Text;
         }
 
         private void Window_Activated_1(object sender, EventArgs e)
