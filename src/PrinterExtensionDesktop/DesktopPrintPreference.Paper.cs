@@ -310,18 +310,8 @@ namespace PrinterExtensionDesktop
 
         #region Print On Both Sides
 
-        private void chkPrintOnBothSides_CheckedUnchecked(object sender, RoutedEventArgs e)
-        {
-            syncPrintOnBothSides();
-        }
-
-        private void chkFlipPagesUp_CheckedUnchecked(object sender, RoutedEventArgs e)
-        {
-            syncPrintOnBothSides();
-        }
-
         // the duplex combo follows the two check boxes
-        private void syncPrintOnBothSides()
+        private void chkPrintOnBothSides_CheckedUnchecked(object sender, RoutedEventArgs e)
         {
             if (chkPrintOnBothSides.IsChecked != true)
                 cboPrintOnBothSides.SelectedIndex = 0;
@@ -329,6 +319,11 @@ namespace PrinterExtensionDesktop
                 cboPrintOnBothSides.SelectedIndex = (chkFlipPagesUp.IsChecked == true) ? 2 : 1;
             changeDuplexDisplay();
             adjustLayoutGrids();
+        }
+
+        private void chkFlipPagesUp_CheckedUnchecked(object sender, RoutedEventArgs e)
+        {
+            chkPrintOnBothSides_CheckedUnchecked(sender, e);
         }
 
         private void changeDuplexDisplay()
@@ -349,7 +344,6 @@ namespace PrinterExtensionDesktop
             chkPrintOnBothSides.IsEnabled = allowed;
             if (!allowed)
                 chkPrintOnBothSides.IsChecked = false;
-            changeDuplexDisplay();
         }
 
         #endregion

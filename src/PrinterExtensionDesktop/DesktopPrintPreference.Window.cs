@@ -95,7 +95,6 @@ namespace PrinterExtensionDesktop
             if (rdoRotate.IsChecked == true)
                 rdoRotate_Checked(null, null);
             cboPrintInGrayscale_SelectionChanged(null, null);
-            adjustPaperDim();
             txtSCPaperDim.Tag = txtPaperDim.Tag;
             txtSCPaperDim.Text = txtPaperDim.Text;
         }
