@@ -27,6 +27,7 @@ namespace PrinterExtensionDesktop
             SelectOption("JobInputBin", cboDocumentInputBin.SelectedIndex);
             SelectOption("DocumentPageRanges", cboPagestoprint.SelectedIndex);
             SelectOption("PagePoster", cboPagePoster.SelectedIndex);
+            SelectOption("DocumentBinding", cboBookletLayout.SelectedIndex);
             SelectOption("PageOrientation", (rdoLandscape.IsChecked == true ? 1 : 0) + (rdoRotate.IsChecked == true ? 2 : 0));
             SelectOption("JobScaleOffsetAlignment", chkCenter.IsChecked == true ? 0 : 1);
             SelectOption("JobHPMaxDpi", chkMaxDPI.IsChecked == true ? 1 : 0);
