@@ -59,12 +59,15 @@ namespace Vallania.PrinterExtension
     internal class PrintSchemaTicket : IPrintSchemaTicket
     {
         private readonly IPrinterPropertyBag driverProperties;
+        private readonly string path;
 
-        internal PrintSchemaTicket(XDocument xml, XDocument caps, IPrinterPropertyBag driverProperties)
+        // path: the file the queue's ticket is kept in; null for a copy of the ticket
+        internal PrintSchemaTicket(XDocument xml, XDocument caps, IPrinterPropertyBag driverProperties, string path = null)
         {
             Xml = xml;
             Caps = caps;
             this.driverProperties = driverProperties;
+            this.path = path;
         }
 
         internal XDocument Xml { get; set; }
@@ -102,7 +105,7 @@ namespace Vallania.PrinterExtension
             });
         }
 
-        // completes once the given ticket's XML has become this (the queue's) ticket
+        // completes once the given ticket's XML has become this (the queue's) ticket and is saved in its file
         public IPrintSchemaAsyncOperation CommitAsync(IPrintSchemaTicket printTicketCommit)
         {
             return new PrintSchemaAsyncOperation(() =>
@@ -110,6 +113,10 @@ namespace Vallania.PrinterExtension
                 using (Stream stream = printTicketCommit.GetReadStream())
                 {
                     Xml = XDocument.Load(stream);
+                }
+                if (path != null)
+                {
+                    Xml.Save(path);
                 }
                 return new PrintSchemaAsyncOperationEventArgs(this, false);
             });

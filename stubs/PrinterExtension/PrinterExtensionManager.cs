@@ -1,5 +1,8 @@
 // Stand-in for the Windows printer-extension API and the print system: the manager that loads the sample
 // queue beside this assembly and raises the printing-preferences event, the queue, its property bags and the request.
+// The sample queue is named after "Microsoft Print to PDF", a printer every Windows 10 and 11 installs, so that the
+// window finds it among the installed printers as it finds a real queue. A commit saves the ticket over the
+// PrintTicket.xml beside this assembly that it was loaded from, so the next start opens on the committed settings.
 namespace Vallania.PrinterExtension
 {
     using System;
@@ -19,13 +22,15 @@ namespace Vallania.PrinterExtension
                 Path.GetDirectoryName(typeof(PrinterExtensionManager).Assembly.Location), "SampleQueue");
             var queueProperties = new PrinterPropertyBag(Path.Combine(folder, "QueuePropertyBag.xml"));
             var driverProperties = new PrinterPropertyBag(Path.Combine(folder, "DriverPropertyBag.xml"));
+            string ticketPath = Path.Combine(folder, "PrintTicket.xml");
             var ticket = new PrintSchemaTicket(
-                XDocument.Load(Path.Combine(folder, "PrintTicket.xml")),
+                XDocument.Load(ticketPath),
                 XDocument.Load(Path.Combine(folder, "PrintCapabilities.xml")),
-                driverProperties);
+                driverProperties,
+                ticketPath);
             var args = new PrinterExtensionEventArgs
             {
-                Queue = new PrinterQueue("Sample Printer", queueProperties),
+                Queue = new PrinterQueue("Microsoft Print to PDF", queueProperties),
                 Ticket = ticket,
                 DriverProperties = driverProperties,
                 Request = new PrinterExtensionRequest(),
