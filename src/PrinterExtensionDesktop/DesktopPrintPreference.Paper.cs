@@ -20,13 +20,19 @@ namespace PrinterExtensionDesktop
         {
             PrintSchemaFeatureHelper feature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == featureName);
             combo.Items.Clear();
+            if (feature == null)
+                return;
             foreach (IPrintSchemaOption option in feature.Options)
             {
-                if (option.Name == "CustomMediaSize")
-                    continue;
                 ComboBoxItem item = new ComboBoxItem();
                 item.Tag = option.Name;
                 item.Content = option.DisplayName;
+                // the custom size keeps its place, so item and option indexes agree, but is not offered
+                if (option.Name == "CustomMediaSize")
+                {
+                    item.Visibility = Visibility.Collapsed;
+                    item.IsEnabled = false;
+                }
                 combo.Items.Add(item);
             }
             combo.SelectedIndex = feature.Options.IndexOf(feature.SelectedOption);

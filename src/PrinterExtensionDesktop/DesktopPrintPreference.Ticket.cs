@@ -38,7 +38,8 @@ namespace PrinterExtensionDesktop
             else if (rdoPrintDocumentOn.IsChecked == true)
                 scaling = "FitApplicationImageableSizeToPageImageableSize";
             PrintSchemaFeatureHelper scalingFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageScaling");
-            scalingFeature.SelectedOption = scalingFeature.Options.Find(option => option.Name == scaling);
+            if (scalingFeature != null)
+                scalingFeature.SelectedOption = scalingFeature.Options.Find(option => option.Name == scaling);
 
             ModifyPrintTicketXml(bSave);
         }
@@ -181,7 +182,7 @@ namespace PrinterExtensionDesktop
         {
             string name = (ns == null) ? featureName : getQName(featureName, ns);
             XElement feature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == name);
-            return feature.Elements(psf + "Option").ToList();
+            return (feature == null) ? new List<XElement>() : feature.Elements(psf + "Option").ToList();
         }
 
         #endregion

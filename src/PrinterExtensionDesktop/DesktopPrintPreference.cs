@@ -157,11 +157,11 @@ namespace PrinterExtensionDesktop
             List<XElement> poqFeaturesOpts = null;
             var poqFeatures = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "PageOutputQuality");
             var poqfeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageOutputQuality", psk));
-            if (poqfeature != null)
+            if (poqfeature != null && poqFeatures != null)
                 poqFeaturesOpts = poqfeature.Elements(psf + "Option").ToList();
 
             string selPoQtName;
-            selPoQtName = getQName(poqFeatures.SelectedOption.Name, poqFeatures.SelectedOption.XmlNamespace);
+            selPoQtName = (poqFeatures == null) ? null : getQName(poqFeatures.SelectedOption.Name, poqFeatures.SelectedOption.XmlNamespace);
 
             string tagStr1, displayName1;
             tagStr1 = GPDStrings.LoadString(true, "IDS_PRINT_QUALITY");

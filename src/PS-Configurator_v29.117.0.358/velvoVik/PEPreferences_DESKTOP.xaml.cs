@@ -292,7 +292,7 @@ namespace PrinterExtensionDesktop
             else if (xlNode.Attribute("name").Value == getQName("DocumentBinding", psk))
             {
                 var bindingFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "DocumentBinding");
-                if (bindingFeature == null) return;
+                if (bindingFeature == null) continue;
 
                 var xlSelectedOption = xlNode.Element(psf + "Option").Attribute("name").Value;
                 foreach (var item in bindingFeature.Options)
