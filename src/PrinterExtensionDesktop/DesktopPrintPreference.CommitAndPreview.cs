@@ -96,7 +96,7 @@ namespace PrinterExtensionDesktop
 
             if (messageBoxResult == MessageBoxResult.Yes)
             {
-                Check = true;
+                bConflictsAccepted = true;
                 this.CommitPrintTicketAsync(validatedTicket);
             }
             else
@@ -302,11 +302,11 @@ namespace PrinterExtensionDesktop
             xlTicket.Add(xeParameterInit);
         }
 
-        private void Window_Initialized_1(object sender, EventArgs e)
+        private void Window_Initialized(object sender, EventArgs e)
         {
         }
 
-        private void Image_MouseDown_1(object sender, MouseButtonEventArgs e)
+        private void Image_MouseDown(object sender, MouseButtonEventArgs e)
         {
         }
 

@@ -52,7 +52,8 @@ namespace PrinterExtensionDesktop
         private int iPageScaling = 100;
         private bool bCenterAligned;
         private string TargetMediaSize = "";
-        private bool Check;
+        // the user chose to go on despite the selection conflicts
+        private bool bConflictsAccepted;
         private bool bWmZoom;
 
         private string tintTesting;

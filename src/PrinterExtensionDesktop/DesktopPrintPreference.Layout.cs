@@ -225,9 +225,9 @@ namespace PrinterExtensionDesktop
             this.BeginInit();
 
             this.Closing += new CancelEventHandler(DesktopPrintPreference_Closing);
-            this.Initialized += new EventHandler(Window_Initialized_1);
-            this.Activated += new EventHandler(Window_Activated_1);
-            this.Loaded += new RoutedEventHandler(Window_Loaded_1);
+            this.Initialized += new EventHandler(Window_Initialized);
+            this.Activated += new EventHandler(Window_Activated);
+            this.Loaded += new RoutedEventHandler(Window_Loaded);
 
             TabControl settingsTabs = new TabControl();
             settingsTabs.SelectionChanged += new SelectionChangedEventHandler(TabControl_SelectionChanged);

@@ -193,7 +193,7 @@ namespace PrinterExtensionDesktop
         }
 
         //This function returns the selected shortcut Name in GPD wheather it is COTS or Custom
-        private string GetCurrentShortuctname()
+        private string GetCurrentShortcutName()
         {
             string str;
             string shortcutName;
@@ -231,7 +231,7 @@ namespace PrinterExtensionDesktop
             MediaSizeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaSize");
 
             //Fetching "PageMedia" shortcut Tag value
-            ShortcutGPDName = GetCurrentShortuctname();
+            ShortcutGPDName = GetCurrentShortcutName();
 
             //If this feature doesn't contain any option, try retreiving the one from related jobshortcut
             pageShortcutFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == ShortcutGPDName);
@@ -527,7 +527,7 @@ namespace PrinterExtensionDesktop
             options = shortcutFeature.Elements(psf + "Option").ToList();
 
             //Fetching "PrintOnBothSides" shortcut value in GPD
-            ShortcutGPDName = GetCurrentShortuctname();
+            ShortcutGPDName = GetCurrentShortcutName();
 
             jobFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == ShortcutGPDName);
             if (jobFeature != null)
@@ -729,7 +729,7 @@ namespace PrinterExtensionDesktop
         #region TintTesting and Duplex Unit
 
         // For tint testing feature
-        private void checkTinTesting()
+        private void checkTintTesting()
         {
             IPrinterPropertyBag userBag = PrinterQueue.GetProperties();
             try

@@ -87,7 +87,7 @@ namespace PrinterExtensionDesktop
 
          ListBoxItem lbiSelected = listPrintingShortcuts.SelectedItem as ListBoxItem;
          XElement selectedShortcutXE = lbiSelected != null ? lbiSelected.Tag as XElement : null;
-         if (listPrintingShortcuts.SelectedIndex < 0 || ((selectedShortcutXE.Attribute("name").Value == "_PhotoWhiteBorders" || selectedShortcutXE.Attribute("name").Value == "_PhotoPrintingBorderless") || (selectedShortcutXE.Attribute("type").Value == "custom" && (selectedShortcutXE.Attribute("parent").Value == "_PhotoPrintingBorderless" || selectedShortcutXE.Attribute("parent").Value == "_PhotoWhiteBorders"))) && Check)
+         if (listPrintingShortcuts.SelectedIndex < 0 || ((selectedShortcutXE.Attribute("name").Value == "_PhotoWhiteBorders" || selectedShortcutXE.Attribute("name").Value == "_PhotoPrintingBorderless") || (selectedShortcutXE.Attribute("type").Value == "custom" && (selectedShortcutXE.Attribute("parent").Value == "_PhotoPrintingBorderless" || selectedShortcutXE.Attribute("parent").Value == "_PhotoWhiteBorders"))) && bConflictsAccepted)
          {
             createProperty(xeJobVars, getQName("ShortcutName", mti), "_FactoryDefaults");
          }

@@ -16,7 +16,7 @@ namespace PrinterExtensionDesktop
     {
         #region Window
 
-        private void Window_Loaded_1(object sender, RoutedEventArgs e)
+        private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             InitLayoutStrings();
 
@@ -37,7 +37,7 @@ namespace PrinterExtensionDesktop
             xlBorderlessOptions = getCapsOptions("PageBorderless", psk);
             WidthBase = PageMediaSizeFeature.Options.Cast<IPrintSchemaPageMediaSizeOption>().Max(size => Math.Max(size.WidthInMicrons, size.HeightInMicrons)) / 100;
 
-            checkTinTesting();
+            checkTintTesting();
             checkDuplexUnit();
 
             // Paper/Quality and shortcut pane
@@ -99,7 +99,7 @@ namespace PrinterExtensionDesktop
             txtSCPaperDim.Text = txtPaperDim.Text;
         }
 
-        private void Window_Activated_1(object sender, EventArgs e)
+        private void Window_Activated(object sender, EventArgs e)
         {
             // once the user works in the window it no longer stays over the other windows
             this.Topmost = false;
