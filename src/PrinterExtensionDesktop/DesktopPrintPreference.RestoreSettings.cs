@@ -10,7 +10,7 @@ namespace PrinterExtensionDesktop
   {
     private void restoreSettings(XElement xlShortcut)
     {
-        string actualDeviceQueueName;            
+        string shortcutName;            
         bool queueExist = false;
 
          if (xlShortcut.Attribute("type").Value != "factorydefault" && xlShortcut.Attribute("type").Value != "preset")
@@ -22,13 +22,13 @@ namespace PrinterExtensionDesktop
                      queueExist = true;
              }
 
-             actualDeviceQueueName = xlShortcut.Attribute("name").Value;
+             shortcutName = xlShortcut.Attribute("name").Value;
              if (queueExist)
              {
                  var deviceSettings = PrinterQueue.GetProperties();
                  try
                  {
-                     xlTicket = XElement.Parse(deviceSettings.GetString(actualDeviceQueueName).Replace("&quot;", "\""));
+                     xlTicket = XElement.Parse(deviceSettings.GetString(shortcutName).Replace("&quot;", "\""));
                  }
                  catch
                  {
@@ -46,10 +46,10 @@ namespace PrinterExtensionDesktop
         var liJobSettings = from c in xlTicket.Elements(psf + "ParameterInit")
                             select c;
 
-        var xlPrintCapabilities = from c in xlTicket.Elements(psf + "Feature")
+        var xlTicketFeatures = from c in xlTicket.Elements(psf + "Feature")
                                   select c;
 
-        foreach (var xlNode in xlPrintCapabilities)
+        foreach (var xlNode in xlTicketFeatures)
         {
             if (xlNode.Attribute("name").Value == getQName("JobUserResolution", mti))
             {
@@ -111,10 +111,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in documentCoverFrontFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            documentCoverFrontFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            documentCoverFrontFeature.SelectedOption = item;
                             var pageMediaTypeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaType");
                             FrontCoverMediaType = getQName(pageMediaTypeFeature.SelectedOption.Name, pageMediaTypeFeature.SelectedOption.XmlNamespace);
 
@@ -138,10 +137,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in documentCoverBackFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            documentCoverBackFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            documentCoverBackFeature.SelectedOption = item;
                             var pageMediaTypeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaType");
                             BackCoverMediaType = getQName(pageMediaTypeFeature.SelectedOption.Name, pageMediaTypeFeature.SelectedOption.XmlNamespace);
 
@@ -299,7 +297,7 @@ namespace PrinterExtensionDesktop
                 {
                     if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                     {
-                        bindingFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)item;
+                        bindingFeature.SelectedOption = item;
                         break;
                     }
                 }
@@ -314,10 +312,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in generalEdgeControlFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            generalEdgeControlFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            generalEdgeControlFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -331,10 +328,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in generalHalftoneFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            generalHalftoneFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            generalHalftoneFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -348,10 +344,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in textHalftoneFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            textHalftoneFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            textHalftoneFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -365,10 +360,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in textGraysFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            textGraysFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            textGraysFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -382,10 +376,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in graphicsHalftoneFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            graphicsHalftoneFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            graphicsHalftoneFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -399,10 +392,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in graphicsGraysFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            graphicsGraysFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            graphicsGraysFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -416,10 +408,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in imageHalftoneFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            imageHalftoneFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            imageHalftoneFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -433,10 +424,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in imageGraysFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            imageGraysFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            imageGraysFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -450,10 +440,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in documentInkSaturationFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            documentInkSaturationFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            documentInkSaturationFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -467,10 +456,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in documentInkDryTimeFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            documentInkDryTimeFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            documentInkDryTimeFeature.SelectedOption = item;
                             break;
                         }
                     }
@@ -484,10 +472,9 @@ namespace PrinterExtensionDesktop
                 {
                     foreach (var item in documentBlackInkSpreadFeature.Options)
                     {
-                        var ops = item;
-                        if (getQName(ops.Name, ops.XmlNamespace) == xlSelectedOption)
+                        if (getQName(item.Name, item.XmlNamespace) == xlSelectedOption)
                         {
-                            documentBlackInkSpreadFeature.SelectedOption = (Vallania.PrinterExtension.Types.IPrintSchemaOption)ops;
+                            documentBlackInkSpreadFeature.SelectedOption = item;
                             break;
                         }
                     }
