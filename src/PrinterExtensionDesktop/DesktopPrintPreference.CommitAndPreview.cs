@@ -219,9 +219,8 @@ namespace PrinterExtensionDesktop
             PrintSchemaFeatureHelper pageMediaSizeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaSize");
             if (pageMediaSizeFeature != null)
             {
-                foreach (IPrintSchemaOption schemaOption in pageMediaSizeFeature.Options)
+                foreach (IPrintSchemaPageMediaSizeOption mediaOption in pageMediaSizeFeature.Options)
                 {
-                    IPrintSchemaPageMediaSizeOption mediaOption = (IPrintSchemaPageMediaSizeOption)schemaOption;
                     if (mediaOption.Name == optionName)
                     {
                         return mediaOption.WidthInMicrons;
@@ -241,9 +240,8 @@ namespace PrinterExtensionDesktop
             PrintSchemaFeatureHelper pageMediaSizeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageMediaSize");
             if (pageMediaSizeFeature != null)
             {
-                foreach (IPrintSchemaOption schemaOption in pageMediaSizeFeature.Options)
+                foreach (IPrintSchemaPageMediaSizeOption mediaOption in pageMediaSizeFeature.Options)
                 {
-                    IPrintSchemaPageMediaSizeOption mediaOption = (IPrintSchemaPageMediaSizeOption)schemaOption;
                     if (mediaOption.Name == optionName)
                     {
                         return mediaOption.HeightInMicrons;
@@ -381,7 +379,7 @@ namespace PrinterExtensionDesktop
         {
             if (txtZoom != null)
             {
-                double sliderValue = (double)e.NewValue / 100;
+                double sliderValue = e.NewValue / 100;
                 int percentages = (Int32)e.NewValue;
                 txtZoom.Content = percentages.ToString() + "%";
 

@@ -100,7 +100,7 @@ namespace PrinterExtensionDesktop
 
             if (EditorModeFeature != null)
             {
-                if (((IPrintSchemaElement)EditorModeFeature.SelectedOption).Name == "Off")
+                if (EditorModeFeature.SelectedOption.Name == "Off")
                 {
                     var config=(MediaSizeComboBox.SelectedItem as System.Windows.Controls.ComboBoxItem).Tag;
                     string MediaSizeSnapString = "JobSnapp_" + config;
@@ -111,7 +111,7 @@ namespace PrinterExtensionDesktop
 
                         if (node != null)
                         {
-                            str = ((IPrintSchemaElement)node.SelectedOption).Name;
+                            str = node.SelectedOption.Name;
 
                             if (str != null)
                             {
@@ -240,9 +240,9 @@ namespace PrinterExtensionDesktop
             {
                 for (int i = 0; i < pageShortcutFeature.Options.Count; i++)
                 {
-                    if (((IPrintSchemaElement)pageShortcutFeature.Options[i]).Name == "PaperSize")
+                    if (pageShortcutFeature.Options[i].Name == "PaperSize")
                     {
-                        str = ((IPrintSchemaDisplayableElement)pageShortcutFeature.Options[i]).DisplayName;
+                        str = pageShortcutFeature.Options[i].DisplayName;
                         mediaFilterList = str.Split(';');
                         break;
                     }
@@ -256,7 +256,7 @@ namespace PrinterExtensionDesktop
                 lblSCMediaSize.Content = GPDStrings.LoadString(true, "IDS_PAGE_SIZE_COL_HK");
                 if (MediaSizeFeature.SelectedOption != null)
                 {
-                    paperSizeKeyWord = getQName(((IPrintSchemaElement)MediaSizeFeature.SelectedOption).Name, ((IPrintSchemaElement)MediaSizeFeature.SelectedOption).XmlNamespace);
+                    paperSizeKeyWord = getQName(MediaSizeFeature.SelectedOption.Name, MediaSizeFeature.SelectedOption.XmlNamespace);
                     if (paperSizeKeyWord != "")
                     {
                         if (paperSizeKeyWord.Contains("ns0000:") || paperSizeKeyWord.Contains("psk:"))
@@ -279,7 +279,7 @@ namespace PrinterExtensionDesktop
                     {
                         // skip custom media size
                         itemCombo = new ComboBoxItem();
-                        itemCombo.Tag = ((IPrintSchemaElement)MediaSizeFeature.Options[tagIndex]).Name;
+                        itemCombo.Tag = MediaSizeFeature.Options[tagIndex].Name;
 
                         str = "";
                         try
@@ -311,7 +311,7 @@ namespace PrinterExtensionDesktop
                             filterMediaSize = false;
                             foreach (string str2 in mediaFilterList)
                             {
-                                if (((IPrintSchemaElement)MediaSizeFeature.Options[tagIndex]).Name == str2)
+                                if (MediaSizeFeature.Options[tagIndex].Name == str2)
                                 {
                                     filterMediaSize = true;
                                     break;
@@ -534,9 +534,9 @@ namespace PrinterExtensionDesktop
             {
                 for (i = 0; i < jobFeature.Options.Count; i++)
                 {
-                    if (((IPrintSchemaElement)jobFeature.Options[i]).Name == "Duplex")
+                    if (jobFeature.Options[i].Name == "Duplex")
                     {
-                        str = ((IPrintSchemaDisplayableElement)jobFeature.Options[i]).DisplayName;
+                        str = jobFeature.Options[i].DisplayName;
                         mediaFilteringList = str.Split(';');
                         break;
                     }
@@ -584,7 +584,7 @@ namespace PrinterExtensionDesktop
             foreach (XElement option in options)
             {
                 tag = option.Attribute("name").Value;
-                if (tag.Contains(((IPrintSchemaElement)df.SelectedOption).Name))
+                if (tag.Contains(df.SelectedOption.Name))
                 {
                     stringTag = option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                     break;
@@ -640,7 +640,7 @@ namespace PrinterExtensionDesktop
                 i = 0;
                 fg = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobDuplexAllDocumentsContiguously", psk));
                 fh = fg.Elements(psf + "Option").ToList();
-                mediaNameKeyWord = getQName(((IPrintSchemaElement)df.SelectedOption).Name, ((IPrintSchemaElement)df.SelectedOption).XmlNamespace);
+                mediaNameKeyWord = getQName(df.SelectedOption.Name, df.SelectedOption.XmlNamespace);
 
                 cboPrintOnBothSides.Tag = GPDStrings.LoadString(false, "IDS_DUPLEX_AUTO");
                 cboPrintOnBothSides.Items.Clear();
@@ -648,7 +648,7 @@ namespace PrinterExtensionDesktop
                 foreach (XElement option in fh)
                 {
                     itemCombo = new ComboBoxItem();
-                    itemCombo.Tag = ((IPrintSchemaElement)df.Options[counter]).Name;
+                    itemCombo.Tag = df.Options[counter].Name;
                     itemCombo.Content = option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                     itemCombo.IsEnabled = true;
                     cboPrintOnBothSides.Items.Add(itemCombo);

@@ -93,7 +93,7 @@ namespace PrinterExtensionDesktop
          }
          else
          {
-            createProperty(xeJobVars, getQName("ShortcutName", mti), ((XElement)((ListBoxItem)listPrintingShortcuts.SelectedItem).Tag).Attribute("name").Value);
+            createProperty(xeJobVars, getQName("ShortcutName", mti), selectedShortcutXE.Attribute("name").Value);
          }
       }
       private void UpdateSummary()

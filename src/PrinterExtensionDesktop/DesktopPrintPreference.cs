@@ -266,8 +266,6 @@ namespace PrinterExtensionDesktop
 			IPrintSchemaFeature feature = this.displayedPrintTicket.GetFeature("PageScaling");
 			if (feature != null)
 			{
-				IPrintSchemaFeature feature1 =
-					this.displayedPrintTicket.GetCapabilities().GetFeature("PageScaling");
 				this.groupZoom.Header = GPDStrings.LoadString(false, "IDS_GB_RESIZING_OPTIONS");
 				this.rdoZoomNone.Content = GPDStrings.LoadString(true, "IDS_ACTUAL_SIZE");
 				this.rdoZoomPercentage.Content = GPDStrings.LoadString(true, "IDS_NORMAL_SIZE");
@@ -361,7 +359,7 @@ namespace PrinterExtensionDesktop
 					cboPrintDocumentOn.SelectedIndex = selVal;
 				}
 
-				this.chkScaleToFit.IsChecked = new bool?(true);
+				this.chkScaleToFit.IsChecked = true;
 
 				if(TargetMediaSize == "")
 				if (cboPrintDocumentOn != null)
@@ -370,7 +368,7 @@ namespace PrinterExtensionDesktop
 				PrintSchemaFeatureHelper jobFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobScaleOffsetAlignment");
 				if (jobFeature == null)
 					return;
-				this.chkCenter.IsChecked = new bool?(bCenterAligned = (jobFeature.SelectedOption.Name == "Center"));
+				this.chkCenter.IsChecked = bCenterAligned = (jobFeature.SelectedOption.Name == "Center");
 				this.chkCenter.Content = jobFeature.Options[0].DisplayName;
 
 
@@ -378,9 +376,9 @@ namespace PrinterExtensionDesktop
 				{
 					if (wdp == null)
 					{
-						this.rdoZoomPercentage.IsChecked = new bool?(true);
-						this.rdoZoomNone.IsChecked = new bool?(false);
-						this.rdoPrintDocumentOn.IsChecked = new bool?(false);
+						this.rdoZoomPercentage.IsChecked = true;
+						this.rdoZoomNone.IsChecked = false;
+						this.rdoPrintDocumentOn.IsChecked = false;
 						var parmInit = xlTicket.Elements(psf + "ParameterInit").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageScalingScale", psk));
 						if (parmInit != null)
 						{
@@ -391,26 +389,26 @@ namespace PrinterExtensionDesktop
 					}
 					else
 					{
-						this.rdoZoomPercentage.IsChecked = new bool?(false);
-						this.rdoZoomNone.IsChecked = new bool?(false);
-						this.rdoPrintDocumentOn.IsChecked = new bool?(true);
-						this.chkScaleToFit.IsChecked = new bool?(false);
+						this.rdoZoomPercentage.IsChecked = false;
+						this.rdoZoomNone.IsChecked = false;
+						this.rdoPrintDocumentOn.IsChecked = true;
+						this.chkScaleToFit.IsChecked = false;
 						iPageScaling = 100;
 
 					}
 				}
 				else if (feature.SelectedOption.Name == "FitApplicationImageableSizeToPageImageableSize")
 				{
-					this.rdoZoomPercentage.IsChecked = new bool?(false);
-					this.rdoZoomNone.IsChecked = new bool?(false);
-					this.rdoPrintDocumentOn.IsChecked = new bool?(true);
-					this.chkScaleToFit.IsChecked = new bool?(true);
+					this.rdoZoomPercentage.IsChecked = false;
+					this.rdoZoomNone.IsChecked = false;
+					this.rdoPrintDocumentOn.IsChecked = true;
+					this.chkScaleToFit.IsChecked = true;
 				}
 				else if (feature.SelectedOption.Name == "None")
 				{
-					this.rdoZoomPercentage.IsChecked = new bool?(false);
-					this.rdoZoomNone.IsChecked = new bool?(true);
-					this.rdoPrintDocumentOn.IsChecked = new bool?(false);
+					this.rdoZoomPercentage.IsChecked = false;
+					this.rdoZoomNone.IsChecked = true;
+					this.rdoPrintDocumentOn.IsChecked = false;
 
 
 				}
@@ -424,7 +422,7 @@ namespace PrinterExtensionDesktop
 				edZoom.PreviewTextInput += new TextCompositionEventHandler(this.edZoom_PreviewTextInput);
 				edZoom.TextChanged += new TextChangedEventHandler(this.edZoom_TextChanged);
 				int scaleSetting = (int)this.sliderZoom.Value;
-				this.txtZoom.Content = (object)(scaleSetting.ToString() + "%");
+				this.txtZoom.Content = scaleSetting.ToString() + "%";
 
 
 				if (this.bCenterAligned)
@@ -432,7 +430,7 @@ namespace PrinterExtensionDesktop
 				else
 					this.chkCenter_Unchecked(null, null);
 
-				this.chkCenter.IsChecked = new bool?(this.bCenterAligned);
+				this.chkCenter.IsChecked = this.bCenterAligned;
 
 				Enable_Disable_PageScaling();
 				adjustPaperDim();
