@@ -29,24 +29,24 @@ namespace PrinterExtensionDesktop
         private void InitInvisibleCombo()
         {
             int i = 0;
-            List<XElement> dnNups = null;
-            var nupDocumentFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "DocumentNUp");
-            var documentNupFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("DocumentNUp", psk));
-            if (documentNupFeature != null)
+            List<XElement> nupOptions = null;
+            var nupFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "DocumentNUp");
+            var nupCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("DocumentNUp", psk));
+            if (nupCaps != null)
             {
-                dnNups = documentNupFeature.Elements(psf + "Option").ToList();
+                nupOptions = nupCaps.Elements(psf + "Option").ToList();
                 string tagStr, displayName;
                 tagStr = GPDStrings.LoadString(true, "IDS_NUP");
                 displayName = tagStr + ":";
                 this.cboDummyNup.Tag = displayName;
                 this.cboDummyNup.Items.Clear();
-                if (dnNups != null)
+                if (nupOptions != null)
                 {
-                    foreach (XElement opt1 in dnNups)
+                    foreach (XElement option in nupOptions)
                     {
                         ComboBoxItem item = new ComboBoxItem();
-                        item.Tag = nupDocumentFeature.Options[i].DisplayName;
-                        item.Content = opt1.Elements(psf + "Property").FirstOrDefault(node=>node.Attribute("name").Value==getQName("DisplayName",psk)).Value;
+                        item.Tag = nupFeature.Options[i].DisplayName;
+                        item.Content = option.Elements(psf + "Property").FirstOrDefault(node=>node.Attribute("name").Value==getQName("DisplayName",psk)).Value;
                         item.IsEnabled = true;
                         cboDummyNup.Items.Add(item);
                         ++i;
@@ -55,32 +55,32 @@ namespace PrinterExtensionDesktop
             }
 
             i = 0;
-            int selSendTopt = 0;
-            List<XElement> aPTopts = null;
-            var apFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "DocumentPageRanges");
-            var DPTFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("DocumentPageRanges", mti));
-            if (DPTFeature != null)
+            int selPageRanges = 0;
+            List<XElement> pageRangesOptions = null;
+            var pageRangesFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "DocumentPageRanges");
+            var pageRangesCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("DocumentPageRanges", mti));
+            if (pageRangesCaps != null)
             {
-                aPTopts = DPTFeature.Elements(psf + "Option").ToList();
+                pageRangesOptions = pageRangesCaps.Elements(psf + "Option").ToList();
                 string selectedOptName;
-                selectedOptName = getQName(apFeature.SelectedOption.Name, apFeature.SelectedOption.XmlNamespace);
+                selectedOptName = getQName(pageRangesFeature.SelectedOption.Name, pageRangesFeature.SelectedOption.XmlNamespace);
 
                 string tagStr, displayName;
                 tagStr = GPDStrings.LoadString(false, "IDS_PAGES_TO_PRINT");
                 displayName = tagStr + ":";
                 this.cboDummyptop.Tag = displayName;
                 this.cboDummyptop.Items.Clear();
-                if (aPTopts != null)
+                if (pageRangesOptions != null)
                 {
-                    foreach (XElement opt2 in aPTopts)
+                    foreach (XElement option in pageRangesOptions)
                     {
                         ComboBoxItem item = new ComboBoxItem();
-                        item.Tag = apFeature.Options[i].Name;
-                        item.Content = opt2.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                        item.Tag = pageRangesFeature.Options[i].Name;
+                        item.Content = option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                         item.IsEnabled = true;
                         cboDummyptop.Items.Add(item);
-                        if (opt2.Attribute("name").Value == selectedOptName)
-                            selSendTopt = cboDummyptop.Items.Count - 1;
+                        if (option.Attribute("name").Value == selectedOptName)
+                            selPageRanges = cboDummyptop.Items.Count - 1;
                         ++i;
                     }
                 }
@@ -88,13 +88,13 @@ namespace PrinterExtensionDesktop
             }
 
             i = 0;
-            int selSendnupborders = 0;
-            List<XElement> nupborderOpts = null;
+            int selNupBorders = 0;
+            List<XElement> nupBordersOptions = null;
             var nupBordersFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "JobNUpBorders");
-            var NupbordersFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobNUpBorders", mti));
-            if (NupbordersFeature != null)
+            var nupBordersCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobNUpBorders", mti));
+            if (nupBordersCaps != null)
             {
-                nupborderOpts = NupbordersFeature.Elements(psf + "Option").ToList();
+                nupBordersOptions = nupBordersCaps.Elements(psf + "Option").ToList();
                 string selectedOptName;
                 selectedOptName = getQName(nupBordersFeature.SelectedOption.Name, nupBordersFeature.SelectedOption.XmlNamespace);
                 string tagStr, displayName;
@@ -102,49 +102,49 @@ namespace PrinterExtensionDesktop
                 displayName = tagStr + ":";
                 this.cboNupBorders.Tag = displayName;
                 this.cboNupBorders.Items.Clear();
-                if (nupborderOpts != null)
+                if (nupBordersOptions != null)
                 {
-                    foreach (XElement opt3 in nupborderOpts)
+                    foreach (XElement option in nupBordersOptions)
                     {
                         ComboBoxItem item = new ComboBoxItem();
                         item.Tag = nupBordersFeature.Options[i].Name;
-                        item.Content = opt3.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                        item.Content = option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                         item.IsEnabled = true;
                         cboNupBorders.Items.Add(item);
-                        if (opt3.Attribute("name").Value == selectedOptName)
-                            selSendnupborders = cboNupBorders.Items.Count - 1;
+                        if (option.Attribute("name").Value == selectedOptName)
+                            selNupBorders = cboNupBorders.Items.Count - 1;
                         ++i;
                     }
                 }
-                cboNupBorders.SelectedIndex = selSendnupborders;
+                cboNupBorders.SelectedIndex = selNupBorders;
             }
 
             i = 0;
             int selMaxdpi = 0;
-            List<XElement> MaxDPIOpts = null;
-            var MaxdpiFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "JobHPMaxDpi");
-            var maxdpiFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobHPMaxDpi", mti));
-            if (maxdpiFeature != null)
+            List<XElement> maxDpiOptions = null;
+            var maxDpiFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "JobHPMaxDpi");
+            var maxDpiCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobHPMaxDpi", mti));
+            if (maxDpiCaps != null)
             {
-                MaxDPIOpts = maxdpiFeature.Elements(psf + "Option").ToList();
+                maxDpiOptions = maxDpiCaps.Elements(psf + "Option").ToList();
                 string selectedOptName;
-                selectedOptName = getQName(MaxdpiFeature.SelectedOption.Name, MaxdpiFeature.SelectedOption.XmlNamespace);
+                selectedOptName = getQName(maxDpiFeature.SelectedOption.Name, maxDpiFeature.SelectedOption.XmlNamespace);
 
                 string tagStr, displayName;
                 tagStr = GPDStrings.LoadString(true, "IDS_MAXDPI");
                 displayName = tagStr + ":";
                 this.cboDummyMaxdpi.Tag = displayName;
                 this.cboDummyMaxdpi.Items.Clear();
-                if (MaxDPIOpts != null)
+                if (maxDpiOptions != null)
                 {
-                    foreach (XElement opt4 in MaxDPIOpts)
+                    foreach (XElement option in maxDpiOptions)
                     {
                         ComboBoxItem item = new ComboBoxItem();
-                        item.Tag = MaxdpiFeature.Options[i].Name;
-                        item.Content = opt4.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                        item.Tag = maxDpiFeature.Options[i].Name;
+                        item.Content = option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                         item.IsEnabled = true;
                         cboDummyMaxdpi.Items.Add(item);
-                        if (opt4.Attribute("name").Value == selectedOptName)
+                        if (option.Attribute("name").Value == selectedOptName)
                             selMaxdpi = cboDummyMaxdpi.Items.Count - 1;
                         ++i;
                     }
@@ -153,15 +153,15 @@ namespace PrinterExtensionDesktop
             }
 
             i = 0;
-            int selPOQ = 0;
-            List<XElement> poqFeaturesOpts = null;
-            var poqFeatures = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "PageOutputQuality");
-            var poqfeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageOutputQuality", psk));
-            if (poqfeature != null && poqFeatures != null)
-                poqFeaturesOpts = poqfeature.Elements(psf + "Option").ToList();
+            int selQuality = 0;
+            List<XElement> qualityOptions = null;
+            var qualityFeature = PrintSchemaHelperSource.Features.Find(p => p.FeatureName == "PageOutputQuality");
+            var qualityCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("PageOutputQuality", psk));
+            if (qualityCaps != null && qualityFeature != null)
+                qualityOptions = qualityCaps.Elements(psf + "Option").ToList();
 
-            string selPoQtName;
-            selPoQtName = (poqFeatures == null) ? null : getQName(poqFeatures.SelectedOption.Name, poqFeatures.SelectedOption.XmlNamespace);
+            string selQualityName;
+            selQualityName = (qualityFeature == null) ? null : getQName(qualityFeature.SelectedOption.Name, qualityFeature.SelectedOption.XmlNamespace);
 
             string tagStr1, displayName1;
             tagStr1 = GPDStrings.LoadString(true, "IDS_PRINT_QUALITY");
@@ -174,21 +174,21 @@ namespace PrinterExtensionDesktop
             this.cboDummyResolution.Tag = displayName1;
             
             this.cboDummyResolution.Items.Clear();
-            if (poqFeaturesOpts != null)
+            if (qualityOptions != null)
             {
-                foreach (XElement opt5 in poqFeaturesOpts)
+                foreach (XElement option in qualityOptions)
                 {
                     ComboBoxItem item = new ComboBoxItem();
-                    item.Tag = poqFeatures.Options[i].Name;
-                    item.Content = opt5.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
+                    item.Tag = qualityFeature.Options[i].Name;
+                    item.Content = option.Elements(psf + "Property").FirstOrDefault(node => node.Attribute("name").Value == getQName("DisplayName", psk)).Value;
                     item.IsEnabled = true;
                     cboDummyResolution.Items.Add(item);
-                    if (opt5.Attribute("name").Value == selPoQtName)
-                        selPOQ = cboDummyResolution.Items.Count - 1;
+                    if (option.Attribute("name").Value == selQualityName)
+                        selQuality = cboDummyResolution.Items.Count - 1;
                     ++i;
                 }
             }
-            cboDummyResolution.SelectedIndex = selPOQ;
+            cboDummyResolution.SelectedIndex = selQuality;
 
         }
         #endregion
