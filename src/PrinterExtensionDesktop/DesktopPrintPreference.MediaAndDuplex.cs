@@ -26,10 +26,10 @@ namespace PrinterExtensionDesktop
         private void BorderlessSnap(string BorderlessSnapping)
         {
             PrintSchemaFeatureHelper EditorModeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
-            PrintSchemaFeatureHelper OBorderlessFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
-            PrintSchemaFeatureHelper BorderlessFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobBorderlessPrev");
+            PrintSchemaFeatureHelper borderlessFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageBorderless");
+            PrintSchemaFeatureHelper borderlessPrevFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobBorderlessPrev");
 
-            if (OBorderlessFeature != null && BorderlessFeature != null)
+            if (borderlessFeature != null && borderlessPrevFeature != null)
             {
                 if (BorderlessSnapping != null)
                 {
@@ -42,8 +42,8 @@ namespace PrinterExtensionDesktop
 
                         if (str1.Contains(BorderlessSnapping))
                         {
-                            BorderlessFeature.SelectedOption = BorderlessFeature.Options[i];
-                            OBorderlessFeature.SelectedOption = OBorderlessFeature.Options[i];
+                            borderlessPrevFeature.SelectedOption = borderlessPrevFeature.Options[i];
+                            borderlessFeature.SelectedOption = borderlessFeature.Options[i];
                             cboBorderless.SelectedIndex = i;
                         }
 
@@ -59,10 +59,10 @@ namespace PrinterExtensionDesktop
         private void PrintQualitySnap(string PQsnapping)
         {
             PrintSchemaFeatureHelper EditorModeFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobTouchByUser");
-            PrintSchemaFeatureHelper OResolutionFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageOutputQuality");
-            PrintSchemaFeatureHelper ResolutionFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobOutputQualityPrev");
+            PrintSchemaFeatureHelper qualityFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "PageOutputQuality");
+            PrintSchemaFeatureHelper qualityPrevFeature = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobOutputQualityPrev");
 
-            if (OResolutionFeature != null && ResolutionFeature != null)
+            if (qualityFeature != null && qualityPrevFeature != null)
             {
       
                 if (PQsnapping != null)
@@ -76,8 +76,8 @@ namespace PrinterExtensionDesktop
 
                         if (str1.Contains(PQsnapping))
                         {
-                            ResolutionFeature.SelectedOption = ResolutionFeature.Options[i];
-                            OResolutionFeature.SelectedOption = OResolutionFeature.Options[i];
+                            qualityPrevFeature.SelectedOption = qualityPrevFeature.Options[i];
+                            qualityFeature.SelectedOption = qualityFeature.Options[i];
                             cboResolution.SelectedIndex = i;
                         }
 
@@ -165,7 +165,7 @@ namespace PrinterExtensionDesktop
         {
             adjustPaperDim();
 
-            int width;
+            int index;
 
             //cache the txtPaperDim values to use later for Printing Shortcuts
 
@@ -178,16 +178,15 @@ namespace PrinterExtensionDesktop
             txtSCPaperDim.Text = txtPaperDim.Text;
 
             // find out the correct media type in shortcut pane
-            width = 0;
-            width = CompareComboboxItems(cboSCPageMediaSize, cboPageMediaSize);
+            index = CompareComboboxItems(cboSCPageMediaSize, cboPageMediaSize);
 
-            if (width == cboSCPageMediaSize.Items.Count && cboSCPageMediaSize.Items.Count != 0)
+            if (index == cboSCPageMediaSize.Items.Count && cboSCPageMediaSize.Items.Count != 0)
             {
                 listPrintingShortcuts.SelectedIndex = 0;
             }
             else
 
-                cboSCPageMediaSize.SelectedIndex = width;
+                cboSCPageMediaSize.SelectedIndex = index;
 
             Snapping(cboPageMediaSize);
         }
@@ -459,17 +458,17 @@ namespace PrinterExtensionDesktop
         #region Print Color / Stapling
         private void cboPrintInGrayscale_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            int width = 0;
+            int index = 0;
 
             //find out the correct media type in shortcut pane
-            width = CompareComboboxItems(cboSCColor, cboPrintInGrayscale);
+            index = CompareComboboxItems(cboSCColor, cboPrintInGrayscale);
 
-            if (width == cboSCColor.Items.Count && cboSCColor.Items.Count != 0)
+            if (index == cboSCColor.Items.Count && cboSCColor.Items.Count != 0)
             {
                 listPrintingShortcuts.SelectedIndex = 0;
             }
             else
-                cboSCColor.SelectedIndex = width;
+                cboSCColor.SelectedIndex = index;
 
 
             ComboBoxItem item = cboPrintInGrayscale.SelectedItem as ComboBoxItem;
@@ -508,9 +507,9 @@ namespace PrinterExtensionDesktop
         private void AddDuplexPS(ComboBox cboSCPrintOnBothSides)
         {
             PrintSchemaFeatureHelper df;
-            XElement shortcutFeature;
+            XElement duplexCaps;
             List<XElement> options;
-            string[] mediaFilteringList = null;
+            string[] duplexFilterList = null;
             PrintSchemaFeatureHelper jobFeature;
             string str;
             int i;
@@ -523,8 +522,8 @@ namespace PrinterExtensionDesktop
 
             df = PrintSchemaHelperSource.Features.Find(node => node.FeatureName == "JobDuplexAllDocumentsContiguously");
 
-            shortcutFeature = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobDuplexAllDocumentsContiguously", psk));
-            options = shortcutFeature.Elements(psf + "Option").ToList();
+            duplexCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobDuplexAllDocumentsContiguously", psk));
+            options = duplexCaps.Elements(psf + "Option").ToList();
 
             //Fetching "PrintOnBothSides" shortcut value in GPD
             ShortcutGPDName = GetCurrentShortcutName();
@@ -537,7 +536,7 @@ namespace PrinterExtensionDesktop
                     if (jobFeature.Options[i].Name == "Duplex")
                     {
                         str = jobFeature.Options[i].DisplayName;
-                        mediaFilteringList = str.Split(';');
+                        duplexFilterList = str.Split(';');
                         break;
                     }
                 }
@@ -550,12 +549,12 @@ namespace PrinterExtensionDesktop
                 cboSCPrintOnBothSides.Items.Clear();
             }
 
-            if (mediaFilteringList != null)
+            if (duplexFilterList != null)
             {
-                for (i = 0; i < mediaFilteringList.Length; i++)
+                for (i = 0; i < duplexFilterList.Length; i++)
                 {
                     item = new ComboBoxItem();
-                    item.Content = GPDStrings.LoadString(false, mediaFilteringList[i]);
+                    item.Content = GPDStrings.LoadString(false, duplexFilterList[i]);
                     item.IsEnabled = true;
                     cboSCPrintOnBothSides.Items.Add(item);
                 }
@@ -613,11 +612,11 @@ namespace PrinterExtensionDesktop
         {
             PrintSchemaFeatureHelper df;
             int counter, i;
-            string mediaNameKeyWord;
+            string duplexOptionName;
             ComboBoxItem itemCombo;
 
-            XElement fg;
-            List<XElement> fh;
+            XElement duplexCaps;
+            List<XElement> duplexOptions;
             IPrintSchemaNUpOption prntCopySelection;
             int pagesperpg;
 
@@ -638,14 +637,14 @@ namespace PrinterExtensionDesktop
                 lblSCBookletLayout.Content = GPDStrings.LoadString(true, "IDS_BOOKLET_PRINTING_SUI");
                 counter = 0;
                 i = 0;
-                fg = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobDuplexAllDocumentsContiguously", psk));
-                fh = fg.Elements(psf + "Option").ToList();
-                mediaNameKeyWord = getQName(df.SelectedOption.Name, df.SelectedOption.XmlNamespace);
+                duplexCaps = xlCaps.Elements(psf + "Feature").FirstOrDefault(node => node.Attribute("name").Value == getQName("JobDuplexAllDocumentsContiguously", psk));
+                duplexOptions = duplexCaps.Elements(psf + "Option").ToList();
+                duplexOptionName = getQName(df.SelectedOption.Name, df.SelectedOption.XmlNamespace);
 
                 cboPrintOnBothSides.Tag = GPDStrings.LoadString(false, "IDS_DUPLEX_AUTO");
                 cboPrintOnBothSides.Items.Clear();
 
-                foreach (XElement option in fh)
+                foreach (XElement option in duplexOptions)
                 {
                     itemCombo = new ComboBoxItem();
                     itemCombo.Tag = df.Options[counter].Name;
@@ -653,7 +652,7 @@ namespace PrinterExtensionDesktop
                     itemCombo.IsEnabled = true;
                     cboPrintOnBothSides.Items.Add(itemCombo);
 
-                    if (option.Attribute("name").Value == mediaNameKeyWord) i = cboPrintOnBothSides.Items.Count - 1;
+                    if (option.Attribute("name").Value == duplexOptionName) i = cboPrintOnBothSides.Items.Count - 1;
 
                     counter++;
                 }
