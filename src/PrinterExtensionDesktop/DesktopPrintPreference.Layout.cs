@@ -5,14 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 
-/* Serialization Specific Namepaces Begin*/
-using System.Xml.Serialization;
-/* Serialization Specific Namepaces End*/
-
-using System.Globalization;  // Handling different Locale
-
-
-
 namespace PrinterExtensionDesktop
 {
 	/// <summary>

@@ -12,7 +12,6 @@ using Vallania.PrinterExtension.Types;
 using System.ComponentModel;
 using Microsoft.Win32;
 using System.Windows.Media;
-using PrinterExtensionDesktop;
 
 namespace PrinterExtensionDesktop
 {

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using PrinterExtensionDesktop;
 using System.ComponentModel;
 using System.Windows.Controls.Primitives;
-using System.IO.Compression;
 
 namespace PrinterExtensionDesktop
 {

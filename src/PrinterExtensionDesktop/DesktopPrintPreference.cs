@@ -8,14 +8,10 @@ namespace PrinterExtensionDesktop
     using System.Windows.Controls;
     using System.ComponentModel;
     using System.Xml.Linq;
-    using Prop = System.Windows.DependencyProperty;
-    using DUI = System.Windows.Documents;
     using System.Windows.Media;
     using System.Windows.Input;
     using Vallania.PrinterExtension.Helpers;
     using Vallania.PrinterExtension.Types;
-    using System.Resources;
-    using System.Resources.Tools;
     using System.Windows.Threading;
 
     /// <summary>
