@@ -16,7 +16,7 @@ using System.Windows.Media;
 namespace PrinterExtensionDesktop
 {
     /// <summary>
-    /// Interaction logic for DesktopPrintPreference.xaml
+    /// The printing-preferences window, its layout built in code
     /// </summary>
     public partial class DesktopPrintPreference : Window, INotifyPropertyChanged
     {

@@ -15,7 +15,7 @@ namespace PrinterExtensionDesktop
     using System.Windows.Threading;
 
     /// <summary>
-    /// Interaction logic for DesktopPrintPreference.xaml
+    /// The printing-preferences window, its layout built in code
     /// </summary>
     public partial class DesktopPrintPreference : Window, INotifyPropertyChanged
     {
