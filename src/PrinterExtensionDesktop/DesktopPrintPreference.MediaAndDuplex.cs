@@ -101,8 +101,8 @@ namespace PrinterExtensionDesktop
             {
                 if (EditorModeFeature.SelectedOption.Name == "Off")
                 {
-                    var config=(MediaSizeComboBox.SelectedItem as System.Windows.Controls.ComboBoxItem).Tag;
-                    string MediaSizeSnapString = "JobSnapp_" + config;
+                    var mediaSizeName=(MediaSizeComboBox.SelectedItem as System.Windows.Controls.ComboBoxItem).Tag;
+                    string MediaSizeSnapString = "JobSnapp_" + mediaSizeName;
 
                     if (MediaSizeSnapString != null)
                     {
